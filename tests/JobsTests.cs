@@ -84,7 +84,9 @@ public class JobsTests
         screen.showPhoto = false;
         Engine.Start(screen);
         Engine.Run();
-        Assert.All(Rows("InvitableFriendsPanel_ScrollView"), row => Assert.Null(row.GetComponentInChildren<Image>()));
+        GameObject[] rows = Rows("InvitableFriendsPanel_ScrollView");
+        Assert.Equal(new[] { "Eva Stone", "Finn Cole", "Gia Hart" }, rows.Select(r => r.GetComponentInChildren<Text>().text));
+        Assert.All(rows, row => Assert.Null(row.GetComponentInChildren<Image>()));
         Assert.DoesNotContain("pic url", log.ToString());
     }
 
