@@ -61,17 +61,7 @@ public class FacebookManager
     public void RequestPicture(string id, int width, int height, bool square, Action<Texture2D> onSuccess, Action<string> onFailure)
     {
         string query = "/" + id + "/picture?type=" + (square ? "square" : "normal") + "&width=" + width + "&height=" + height;
-        FB.API(query, HttpMethod.GET, (result) =>
-        {
-            if (string.IsNullOrEmpty(result.Error))
-            {
-                onSuccess(result.Texture);
-            }
-            else
-            {
-                onFailure(result.Error);
-            }
-        });
+        Ask(query, (result) => onSuccess(result.Texture), onFailure);
     }
 
     /// <summary>
@@ -90,11 +80,19 @@ public class FacebookManager
 
     private void Query(string query, Action<Dictionary<string, object>> onSuccess, Action<string> onFailure)
     {
+        Ask(query, (result) => onSuccess((Dictionary<string, object>)Json.Deserialize(result.RawResult)), onFailure);
+    }
+
+    /// <summary>
+    /// Asks the Graph API; onFailure gets the error the graph answers.
+    /// </summary>
+    private void Ask(string query, Action<IGraphResult> onSuccess, Action<string> onFailure)
+    {
         FB.API(query, HttpMethod.GET, (result) =>
         {
             if (string.IsNullOrEmpty(result.Error))
             {
-                onSuccess((Dictionary<string, object>)Json.Deserialize(result.RawResult));
+                onSuccess(result);
             }
             else
             {
