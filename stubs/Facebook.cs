@@ -34,7 +34,12 @@ namespace Facebook.Unity
 
         public static AccessToken CurrentAccessToken
         {
-            get { return FB.IsLoggedIn ? new AccessToken { UserId = FB.Graph.GetProperty("me").GetProperty("id").GetString(), TokenString = FB.Graph.GetProperty("access_token").GetString() } : null; }
+            get
+            {
+                if (!FB.IsLoggedIn) return null;
+                JsonElement graph = FB.Graph;
+                return new AccessToken { UserId = graph.GetProperty("me").GetProperty("id").GetString(), TokenString = graph.GetProperty("access_token").GetString() };
+            }
         }
     }
 
