@@ -65,13 +65,13 @@ public class FacebookManager
     }
 
     /// <summary>
-    /// onSuccess is called only when the request comes back without error.
+    /// onSuccess is called only when the request comes back without error and not cancelled.
     /// </summary>
     public void InviteFriends(string message, string title, string[] ids, Action onSuccess)
     {
         FB.AppRequest(message, to: ids, title: title, callback: (result) =>
         {
-            if (string.IsNullOrEmpty(result.Error))
+            if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
             {
                 onSuccess();
             }

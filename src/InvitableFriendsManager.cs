@@ -86,13 +86,12 @@ public class InvitableFriendsManager : MonoBehaviour
                         });
                     }
                 }
+                StartCoroutine("PopulateUI");
 
             }, (reason) =>
             {
+                Debug.LogError(reason);
             });
-            // Runs at once, not from the success callback, so the list is drawn after a fixed wait
-            // whether or not the fetch has finished.
-            StartCoroutine("PopulateUI");
         }
 
     }
@@ -148,9 +147,9 @@ public class InvitableFriendsManager : MonoBehaviour
 
 
                     Image imgs = instantiatedEntry.GetComponentInChildren<Image>();
-                    // The rect is fixed at 64x64 to match the texture made in
-                    // LoadPictureEnumerator.
-                    imgs.sprite = Sprite.Create(entry.Picture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+                    // The rect takes the whole picture, whatever its size; a picture not downloaded
+                    // yet leaves no sprite.
+                    imgs.sprite = entry.Picture == null ? null : Sprite.Create(entry.Picture, new Rect(0, 0, entry.Picture.width, entry.Picture.height), new Vector2(0.5f, 0.5f));
                 }
                 Text entryText = instantiatedEntry.GetComponentInChildren<Text>();
                 entryText.text = string.Empty + entry.Name;
@@ -242,11 +241,13 @@ public class InvitableFriendsManager : MonoBehaviour
     IEnumerator LoadPictureEnumerator(string url, LoadPictureCallback callback)
     {
         WWW www = new WWW(url);
-        // The texture starts at 64x64 and LoadImageIntoTexture then fills it with the downloaded
-        // image.
+        // The texture starts as a blank 64x64, which LoadImageIntoTexture replaces with the
+        // downloaded image unless the download failed.
         Texture2D picTexture = new Texture2D(64, 64, TextureFormat.DXT1, false);
         yield return www;
-        www.LoadImageIntoTexture(picTexture);
+        if (string.IsNullOrEmpty(www.error))
+            www.LoadImageIntoTexture(picTexture);
+        www.Dispose();
 
         callback(picTexture);
     }

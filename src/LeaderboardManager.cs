@@ -56,13 +56,14 @@ public class LeaderboardManager : MonoBehaviour {
                     });
 
                 }
+                // Five seconds after the scores arrive, LoadEntries uses whatever pictures have
+                // arrived.
+                StartCoroutine("LoadEntries");
 
             }, (reason) =>
             {
+                Debug.LogError(reason);
             });
-            // Started alongside the request rather than inside its callback; after five seconds
-            // LoadEntries uses whatever scores and pictures have arrived.
-            StartCoroutine("LoadEntries");
         }
     }
 

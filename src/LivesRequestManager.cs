@@ -60,15 +60,13 @@ public class LivesRequestManager : MonoBehaviour
                     {
                     });
                 }
-
+                // A fixed ten-second wait for the pictures before the list is drawn.
+                StartCoroutine("PopulateUI");
 
             }, (reason) =>
             {
+                Debug.LogError(reason);
 }); 
-            
-            // Fixed ten-second wait in place of waiting on the request callback, so slow replies
-            // leave mFriends null and nothing is drawn.
-            StartCoroutine("PopulateUI");
         }
     }
 
@@ -138,6 +136,7 @@ public class LivesRequestManager : MonoBehaviour
          arrayIds,
         "askforlife",
        "Ask a life from  friend" , delegate (IAppRequestResult result) {
+           if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
              Debug.Log("askfor live request sent !");
            Debug.Log("result" + result.RawResult);
 

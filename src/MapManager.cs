@@ -62,6 +62,7 @@ public class MapManager : MonoBehaviour
 
             yield return www;
             profilePic = www.texture;
+            www.Dispose();
 
             // The sprite takes the bottom-left 50x50 of the downloaded texture, with pivot at the
             // corner.

@@ -1,7 +1,9 @@
 // Stand-in for the Facebook SDK for Unity, its sign-in and its Graph server. The player is logged in
 // when the setting FB_GRAPH names a graph file: JSON in the Graph's own shape, holding "access_token",
-// "me" and "app". FB.API walks that graph; FB.AppRequest keeps every request it gets, as the server would.
+// "me" and "app". FB.API walks that graph and answers after FB_LATENCY seconds (none by default) of the
+// engine's clock; FB.AppRequest keeps every request it gets, as the server would.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,7 +19,7 @@ namespace Facebook.Unity
 
     public enum OGActionType { ASKFOR }
 
-    public interface IResult { string Error { get; } string RawResult { get; } }
+    public interface IResult { string Error { get; } string RawResult { get; } bool Cancelled { get; } }
     public interface IGraphResult : IResult { Texture2D Texture { get; } }
     public interface IAppRequestResult : IResult { }
 
@@ -25,6 +27,7 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
         public string RawResult { get; set; }
+        public bool Cancelled { get; set; }
         public Texture2D Texture { get; set; }
     }
 
@@ -83,6 +86,12 @@ namespace Facebook.Unity
                     }
                 if (result.Error == null) result.RawResult = node.GetRawText();
             }
+            Engine.Resume(Answer(callback, result));
+        }
+
+        static IEnumerator Answer(FacebookDelegate<IGraphResult> callback, Result result)
+        {
+            yield return new WaitForSeconds(float.Parse(Environment.GetEnvironmentVariable("FB_LATENCY") ?? "0"));
             callback(result);
         }
 

@@ -177,16 +177,19 @@ namespace UnityEngine
     {
         public Texture2D texture;
         public Rect rect;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        /// <summary>As in Unity, no texture gives no sprite.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return texture == null ? null : new Sprite { texture = texture, rect = rect }; }
     }
 
-    /// <summary>No network here: what it downloads is a blank 64x64 placeholder named after the URL.</summary>
-    public class WWW
+    /// <summary>No network here: what it downloads is a blank 50x50 placeholder named after the URL.</summary>
+    public class WWW : IDisposable
     {
-        public string url;
+        public string url, error;
         public WWW(string url) { this.url = url; }
-        public Texture2D texture { get { return new Texture2D(64, 64) { name = url }; } }
-        public void LoadImageIntoTexture(Texture2D texture) { texture.name = url; }
+        public Texture2D texture { get { return new Texture2D(50, 50) { name = url }; } }
+        /// <summary>As in Unity, the texture takes the downloaded image's size.</summary>
+        public void LoadImageIntoTexture(Texture2D texture) { texture.name = url; texture.width = texture.height = 50; }
+        public void Dispose() { }
     }
 
     public static class Debug

@@ -23,6 +23,7 @@ public class JobsTests
         Environment.SetEnvironmentVariable("FB_GRAPH", Path.Combine(AppContext.BaseDirectory, "graph.json"));
         FacebookManager.Instance.SetFriends(null);
         FacebookManager.Instance.SetInvitableFriends(null);
+        Environment.SetEnvironmentVariable("FB_LATENCY", null);
         FB.Requests.Clear();
     }
 
@@ -53,7 +54,8 @@ public class JobsTests
         GameObject[] rows = Rows("InvitableFriendsPanel_ScrollView");
         Assert.Equal(new[] { "UserId301", "UserId302", "UserId303" }, rows.Select(r => r.name));
         Assert.Equal("Finn Cole", rows[1].GetComponentInChildren<Text>().text);
-        Assert.Equal("https://example.test/302.jpg", rows[1].GetComponentInChildren<Image>().sprite.texture.name);
+        Sprite sprite = rows[1].GetComponentInChildren<Image>().sprite;
+        Assert.Equal(("https://example.test/302.jpg", 50f, 50f), (sprite.texture.name, sprite.rect.width, sprite.rect.height));
         Assert.False(screen.loadingScreen.activeSelf);
         Assert.True(screen.inviteFriendsButton.interactable);
 
@@ -108,13 +110,25 @@ public class JobsTests
     }
 
     [Fact]
-    public void GraphErrorsAreLoggedAfterTheWait()
+    public void GraphErrorsAreLogged()
     {
         UseGraph("{\"access_token\": \"t\", \"me\": {\"id\": \"1\"}}");
         Open<InvitableFriendsManager>();
         Open<LeaderboardManager>();
-        Assert.Contains("Error: Invitable friends still not loaded", log.ToString());
-        Assert.Contains("Error: leaderboard still not loaded", log.ToString());
+        Assert.Contains("Error: Unknown path /me/invitable_friends", log.ToString());
+        Assert.Contains("Error: Unknown path /app/scores", log.ToString());
+    }
+
+    [Fact]
+    public void FriendScreensDrawAnswersSlowerThanTheirWait()
+    {
+        Environment.SetEnvironmentVariable("FB_LATENCY", "12");
+        Open<InvitableFriendsManager>();
+        Assert.Equal(3, Rows("InvitableFriendsPanel_ScrollView").Length);
+        Open<LeaderboardManager>();
+        Assert.Equal(3, Rows("Panel_ScrollView").Length);
+        Open<LivesRequestManager>();
+        Assert.Equal(3, Rows("AskLivesPanel_ScrollView").Length);
     }
 
     [Fact]
