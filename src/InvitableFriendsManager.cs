@@ -42,17 +42,17 @@ public class InvitableFriendsManager : MonoBehaviour
            
         }else
         {
-            CalInvitableFriends();
+            CallInvitableFriends();
         }
     }
 
     /// <summary>
     /// Only fetches when logged in; if not, nothing is shown and the loading screen stays up.
     /// </summary>
-    private void CalInvitableFriends()
+    private void CallInvitableFriends()
     {
 
-        Debug.Log("CalInvitableFriends");
+        Debug.Log("CallInvitableFriends");
 
         if (FacebookManager.Instance.LoggedIn)
         {
