@@ -177,8 +177,8 @@ public class InvitableFriendsManager : MonoBehaviour
     {
         Debug.Log("Invite friends to play this game...");
 
-        string dumptid = string.Join(",", friend_ids.ToArray());
-        Debug.Log("friend_ids:" + dumptid);
+        string joinedIds = string.Join(",", friend_ids.ToArray());
+        Debug.Log("friend_ids:" + joinedIds);
        
         FacebookManager.Instance.InviteFriends("Come and play this exciting game!", "Select friends to invite.", friend_ids.ToArray() , () =>
         {
@@ -202,8 +202,8 @@ public class InvitableFriendsManager : MonoBehaviour
             Debug.Log("toggleId:" + value + " isOff");
             friend_ids.Remove(value);
         }
-        string dumptid = string.Join(",", friend_ids.ToArray());
-        Debug.Log("friend_ids:" + dumptid);
+        string joinedIds = string.Join(",", friend_ids.ToArray());
+        Debug.Log("friend_ids:" + joinedIds);
         
 
 

@@ -119,8 +119,8 @@ public class LivesRequestManager : MonoBehaviour
 
       Debug.Log("Ask lives from your friends...");
 
-        string dumptid = string.Join(",", friend_ids.ToArray());
-        Debug.Log("friend_ids:" + dumptid);
+        string joinedIds = string.Join(",", friend_ids.ToArray());
+        Debug.Log("friend_ids:" + joinedIds);
 
         // Toggling the same row on twice can add its id twice, so the array may hold duplicates.
         string[] arrayIds = friend_ids.ToArray();
@@ -161,8 +161,8 @@ public class LivesRequestManager : MonoBehaviour
             Debug.Log("toggleId:" + value + " isOff");
             friend_ids.Remove(value);
         }
-        string dumptid = string.Join(",", friend_ids.ToArray());
-        Debug.Log("friend_ids:" + dumptid);
+        string joinedIds = string.Join(",", friend_ids.ToArray());
+        Debug.Log("friend_ids:" + joinedIds);
      
     }
 
