@@ -129,10 +129,10 @@ public class LivesRequestManager : MonoBehaviour
             print(id);
         }
 
-        string UserMessage = "YOUR_OBJECT_ID";
+        string objectId = "YOUR_OBJECT_ID";
         FB.AppRequest("Please give me a life to play the game next level?",
          OGActionType.ASKFOR,
-         UserMessage,
+         objectId,
          arrayIds,
         "askforlife",
        "Ask a life from  friend" , delegate (IAppRequestResult result) {
