@@ -51,7 +51,7 @@ public class PersistenceManager : MonoBehaviour {
         }
         else {
 
-            PlayerPrefs.SetInt("Gems", (int)gems);
+            PlayerPrefs.SetInt("Gems", gems);
             // Save is called at once so the value is on disk even if the app is killed before
             // quitting.
             PlayerPrefs.Save();
@@ -78,7 +78,7 @@ public class PersistenceManager : MonoBehaviour {
                 null);
         }
         else {
-            PlayerPrefs.SetInt("OpenLevel", (int)level);
+            PlayerPrefs.SetInt("OpenLevel", level);
             PlayerPrefs.Save();
         }
     }
