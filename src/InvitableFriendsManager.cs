@@ -190,7 +190,7 @@ public class InvitableFriendsManager : MonoBehaviour
     {
         Debug.Log("ToggleClicked entry.Id :" + value);
 
-        bool isOn = toggle.GetComponent<Toggle>().isOn;
+        bool isOn = toggle.isOn;
         if (isOn)
         {
             Debug.Log("toggleId:"+value+" isOn");

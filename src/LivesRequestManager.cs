@@ -150,7 +150,7 @@ public class LivesRequestManager : MonoBehaviour
     {
         Debug.Log("ToggleClicked entry.Id :" + value);
 
-        bool isOn = toggle.GetComponent<Toggle>().isOn;
+        bool isOn = toggle.isOn;
         if (isOn)
         {
             Debug.Log("toggleId:" + value + " isOn");

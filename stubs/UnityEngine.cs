@@ -86,7 +86,6 @@ namespace UnityEngine
     {
         public GameObject gameObject;
         public Transform transform { get { return gameObject.transform; } }
-        public T GetComponent<T>() { return gameObject.components.OfType<T>().FirstOrDefault(); }
         internal virtual Component Copy() { return (Component)MemberwiseClone(); }
     }
 
